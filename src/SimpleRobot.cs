@@ -167,7 +167,7 @@ namespace SimpleRobotNet
                         // Adding Math.PI points the robot's nose away from the target, so the
                         // negative throttle below reverses it toward the target. The random term
                         // adds 0.0 to 0.9 rad of jitter in 0.1 steps.
-                        required_orient = seek_vector.GetAngle() + Math.PI + (double)m_random.Next(10) / 10.0;
+                        required_orient = seek_vector.GetAngle() + Math.PI + m_random.Next(10) / 10.0;
                         controller.SetDesiredOrientation(required_orient);
                         double delta = required_orient - our_orient;
                         // Wrap the heading error into [-PI, PI) so the 5 degree check measures the
