@@ -110,7 +110,6 @@ namespace SimpleRobotNet
 
                 // get the robot's current position and angle
                 Vec current_pos = controller.GetPosition();
-                int nCoolDowns = 0;
 
                 // The loop never exits normally. Any exception from the controller ends the patrol
                 // here.
